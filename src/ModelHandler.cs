@@ -1,0 +1,9 @@
+using Autodesk.Revit.DB;
+
+namespace BreakUpFamily.Classes
+{
+    class ModelHandler
+    {
+        public static Document doc { get; set; }
+    }
+}
