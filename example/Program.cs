@@ -23,10 +23,11 @@ FamilyInstance workPlaneBased = AddNested(FamilyPlacementType.WorkPlaneBased, 13
 workPlaneBased.Mirrored = workPlaneBased.HandFlipped = true;
 FamilyInstance master = document.Add(new FamilyInstance { LevelId = level.Id, SubComponentIds = { oneLevelBased.Id, workPlaneBased.Id } });
 
+int modelCount = document.Elements.Count;
 string message = null;
 Console.WriteLine(new Command().Execute(new() { Application = new() { ActiveUIDocument = new() { Document = document, Selection = { ElementIds = { master.Id } } } } }, ref message, new()));
 
-foreach (FamilyInstance placed in document.Elements.Skip((int)master.Id.Value).Cast<FamilyInstance>())
+foreach (FamilyInstance placed in document.Elements.Skip(modelCount).Cast<FamilyInstance>())
 {
     Console.WriteLine($"{placed.Symbol.Family.FamilyPlacementType} at {placed.Location.Point}, hand {placed.HandOrientation}, mirrored {placed.Mirrored}, Width {placed.Parameters[0].AsDouble()}");
 }
