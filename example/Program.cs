@@ -11,7 +11,6 @@ Parameter width = new() { Definition = new() { Name = "Width" }, Value = 1 };
 FamilyInstance AddNested(FamilyPlacementType placementType, double z) => document.Add(new FamilyInstance
 {
     Symbol = new() { Family = new() { FamilyPlacementType = placementType }, Parameters = { width } },
-    LevelId = level.Id,
     Location = new() { Point = new(2, 3, z) },
     Parameters = { width with { } }
 });
@@ -21,7 +20,7 @@ oneLevelBased.Rotation = Math.PI / 2;
 oneLevelBased.Parameters[0].Set(5);
 FamilyInstance workPlaneBased = AddNested(FamilyPlacementType.WorkPlaneBased, 13);
 workPlaneBased.Mirrored = workPlaneBased.HandFlipped = true;
-FamilyInstance master = document.Add(new FamilyInstance { LevelId = level.Id, SubComponentIds = { oneLevelBased.Id, workPlaneBased.Id } });
+FamilyInstance master = document.Add(new FamilyInstance { Host = level, SubComponentIds = { oneLevelBased.Id, workPlaneBased.Id } });
 
 int modelCount = document.Elements.Count;
 string message = null;
@@ -29,5 +28,5 @@ Console.WriteLine(new Command().Execute(new() { Application = new() { ActiveUIDo
 
 foreach (FamilyInstance placed in document.Elements.Skip(modelCount).Cast<FamilyInstance>())
 {
-    Console.WriteLine($"{placed.Symbol.Family.FamilyPlacementType} at {placed.Location.Point}, hand {placed.HandOrientation}, mirrored {placed.Mirrored}, Width {placed.Parameters[0].AsDouble()}");
+    Console.WriteLine($"{placed.Symbol.Family.FamilyPlacementType} at {placed.Location.Point}, rotation {placed.Rotation}, mirrored {placed.Mirrored}, Width {placed.Parameters[0].AsDouble()}");
 }

@@ -47,7 +47,7 @@ namespace BreakUpFamily.Classes
                 Element masterFamilyElement = masterFamilyInstance as Element;
                 Level ModelLevel = null;
 
-                if (masterFamilyElement.LevelId != null)
+                if (masterFamilyElement.LevelId != ElementId.InvalidElementId)
                 {
                     Element masterElementLevel = ModelHandler.doc.GetElement(masterFamilyElement.LevelId);
                     ModelLevel = masterElementLevel as Level;

@@ -19,7 +19,7 @@ namespace Autodesk.Revit.DB
 {
     public enum FamilyPlacementType { OneLevelBased, WorkPlaneBased }
     public enum StorageType { Double, Integer }
-    public record ElementId(long Value);
+    public record ElementId(long Value) { public static ElementId InvalidElementId = new(-1); }
     public class ElementSet { }
     public class Family { public FamilyPlacementType FamilyPlacementType; }
     public class FamilySymbol : Element { public Family Family; }
@@ -38,7 +38,6 @@ namespace Autodesk.Revit.DB
         public static XYZ BasisZ => new(0, 0, 1);
         public static XYZ operator +(XYZ left, XYZ right) => new(left.X + right.X, left.Y + right.Y, left.Z + right.Z);
         public static XYZ operator *(XYZ vector, double scale) => new(vector.X * scale, vector.Y * scale, vector.Z * scale);
-        public override string ToString() => $"({X:0.###}, {Y:0.###}, {Z:0.###})";
         public double AngleOnPlaneTo(XYZ right, XYZ normal) => (Math.Atan2(normal.X * (Y * right.Z - Z * right.Y) + normal.Y * (Z * right.X - X * right.Z) + normal.Z * (X * right.Y - Y * right.X), X * right.X + Y * right.Y + Z * right.Z) + 2 * Math.PI) % (2 * Math.PI);
     }
 
@@ -56,7 +55,7 @@ namespace Autodesk.Revit.DB
 
     public class Element
     {
-        public ElementId Id, LevelId;
+        public ElementId Id, LevelId = new(-1);
         public LocationPoint Location;
         public List<Parameter> Parameters = new();
         public Parameter get_Parameter(Guid guid) => Parameters.Find(parameter => parameter.GUID == guid);
