@@ -44,7 +44,7 @@ namespace BreakUpFamily.Tests
         public void PlacesCopyOnLevelByRules()
         {
             Assert.Equal(level.Id, BreakUp(new() { Host = level }, OneLevelBased).LevelId);
-            Assert.NotNull(BreakUp(new() { LevelId = level.Id }, WorkPlaneBased));
+            Assert.Equal(13, BreakUp(new() { LevelId = level.Id }, WorkPlaneBased).Location.Point.Z);
             Assert.NotNull(BreakUp(new() { Host = level }, WorkPlaneBased));
             Assert.Null(BreakUp(new(), WorkPlaneBased));
         }
