@@ -82,13 +82,13 @@ namespace BreakUpFamily.Classes
 
         private void MatchRotation()
         {
-            Transform transform1 = modelFamilyInstance.GetTotalTransform();
-            XYZ transformResult1 = transform1.OfVector(transform1.BasisX);
-            double horizontalAngle1 = transform1.BasisX.AngleOnPlaneTo(transformResult1, transform1.BasisZ);
+            Transform transform = modelFamilyInstance.GetTotalTransform();
+            XYZ transformResult = transform.OfVector(transform.BasisX);
+            double horizontalAngle = transform.BasisX.AngleOnPlaneTo(transformResult, transform.BasisZ);
 
             Line rotationAxis = Line.CreateUnbound((modelFamilyInstance.Location as LocationPoint).Point, XYZ.BasisZ);
 
-            ElementTransformUtils.RotateElement(ModelHandler.doc, createdFamilyInstance.Id, rotationAxis, horizontalAngle1);
+            ElementTransformUtils.RotateElement(ModelHandler.doc, createdFamilyInstance.Id, rotationAxis, horizontalAngle);
 
         }
         private void MatchElevation()
@@ -110,7 +110,7 @@ namespace BreakUpFamily.Classes
 
             if (modelFamilyInstance.Mirrored)
             {
-                ICollection<ElementId> elementsToInterested = new List<ElementId> { createdFamilyInstance.Id };
+                ICollection<ElementId> elementsToMirror = new List<ElementId> { createdFamilyInstance.Id };
  
                 if (modelFamilyInstance.HandFlipped)
                 {
@@ -119,7 +119,7 @@ namespace BreakUpFamily.Classes
 
                     Plane plane = Plane.CreateByNormalAndOrigin(normal, origin);
                     
-                    ElementTransformUtils.MirrorElements(ModelHandler.doc, elementsToInterested, plane, false);
+                    ElementTransformUtils.MirrorElements(ModelHandler.doc, elementsToMirror, plane, false);
                 }
 
                 if (modelFamilyInstance.FacingFlipped)
@@ -129,7 +129,7 @@ namespace BreakUpFamily.Classes
 
                     Plane plane = Plane.CreateByNormalAndOrigin(normal, origin);
 
-                    ElementTransformUtils.MirrorElements(ModelHandler.doc, elementsToInterested, plane, false);
+                    ElementTransformUtils.MirrorElements(ModelHandler.doc, elementsToMirror, plane, false);
                 }
 
 
