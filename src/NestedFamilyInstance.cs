@@ -22,8 +22,7 @@ namespace BreakUpFamily.Classes
 
             XYZ placementLocation = (modelFamilyInstance.Location as LocationPoint).Point;
 
-            Element getMasterFamilyInstance = ModelHandler.doc.GetElement(masterFamilyInstanceId);
-            FamilyInstance masterFamilyInstance = getMasterFamilyInstance as FamilyInstance;
+            FamilyInstance masterFamilyInstance = ModelHandler.doc.GetElement(masterFamilyInstanceId) as FamilyInstance;
 
 
             if (modelFamilyInstance.Symbol.Family.FamilyPlacementType.Equals(FamilyPlacementType.OneLevelBased))
@@ -44,12 +43,11 @@ namespace BreakUpFamily.Classes
 
             if (modelFamilyInstance.Symbol.Family.FamilyPlacementType.Equals(FamilyPlacementType.WorkPlaneBased))
             {
-                Element masterFamilyElement = masterFamilyInstance as Element;
                 Level ModelLevel = null;
 
-                if (masterFamilyElement.LevelId != ElementId.InvalidElementId)
+                if (masterFamilyInstance.LevelId != ElementId.InvalidElementId)
                 {
-                    Element masterElementLevel = ModelHandler.doc.GetElement(masterFamilyElement.LevelId);
+                    Element masterElementLevel = ModelHandler.doc.GetElement(masterFamilyInstance.LevelId);
                     ModelLevel = masterElementLevel as Level;
                 }
                 else if (masterFamilyInstance.Host != null)
