@@ -55,7 +55,7 @@ namespace Autodesk.Revit.DB
 
     public class Element
     {
-        public ElementId Id, LevelId = new(-1);
+        public ElementId Id, LevelId = ElementId.InvalidElementId;
         public LocationPoint Location;
         public List<Parameter> Parameters = new();
         public Parameter get_Parameter(Guid guid) => Parameters.Find(parameter => parameter.GUID == guid);
