@@ -19,7 +19,7 @@ namespace BreakUpFamily.Tests
             FamilyInstance nested = document.Add(new FamilyInstance
             {
                 Symbol = new() { Family = new() { FamilyPlacementType = placementType }, Parameters = parameters.Select(parameter => parameter with { Value = 1 }).ToList() },
-                LevelId = nestedLevel?.Id, Location = new() { Point = new(2, 3, 13) }, Parameters = parameters.ToList(),
+                LevelId = nestedLevel?.Id ?? ElementId.InvalidElementId, Location = new() { Point = new(2, 3, 13) }, Parameters = parameters.ToList(),
                 Rotation = Math.PI / 2, Mirrored = true, HandFlipped = true
             });
             document.Add(master).SubComponentIds.Add(nested.Id);
